@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Android.App;
-using Android.Content;
-using Android.OS;
 using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using Antenas.Forms.Models;
 using Microsoft.AppCenter.Crashes;
 using Plugin.InAppBilling;
@@ -31,25 +26,25 @@ namespace Antenas.Forms.Droid.Services
         public GoogleInAppBilling() { }
 
         /// <summary>
-        /// Any billing type other than Item or Subscription throws, so adding a value to
+        /// Any billing type other than Durable or Suscripcion throws, so adding a value to
         /// TipoBilling requires a case here.
         /// </summary>
         private GoogleB.ItemType GetIABType(InAppB.TipoBilling tipo) => tipo switch {
-            InAppB.TipoBilling.Item => ItemType.InAppPurchase,
-            InAppB.TipoBilling.Subscription => ItemType.Subscription,
+            InAppB.TipoBilling.Durable => ItemType.InAppPurchase,
+            InAppB.TipoBilling.Suscripcion => ItemType.Subscription,
             _ => throw new ArgumentOutOfRangeException(),
         };
 
         /// <summary>
-        /// Restored purchases count as Purchased, and any state not listed here becomes Open
+        /// Restored purchases count as Comprado, and any state not listed here becomes Ninguno
         /// instead of throwing.
         /// </summary>
         private InAppB.TipoEstado GetIABState(GoogleB.PurchaseState tipo) => tipo switch {
-            GoogleB.PurchaseState.PaymentPending => InAppB.TipoEstado.Deferred,
-            GoogleB.PurchaseState.Canceled => InAppB.TipoEstado.Cancelled,
-            GoogleB.PurchaseState.Purchased => InAppB.TipoEstado.Purchased,
-            GoogleB.PurchaseState.Restored => InAppB.TipoEstado.Purchased,
-            _ => InAppB.TipoEstado.Open,
+            GoogleB.PurchaseState.PaymentPending => InAppB.TipoEstado.Pendiente,
+            GoogleB.PurchaseState.Canceled => InAppB.TipoEstado.Cancelado,
+            GoogleB.PurchaseState.Purchased => InAppB.TipoEstado.Comprado,
+            GoogleB.PurchaseState.Restored => InAppB.TipoEstado.Comprado,
+            _ => InAppB.TipoEstado.Ninguno,
         };
 
         /// <summary>
@@ -64,8 +59,8 @@ namespace Antenas.Forms.Droid.Services
             var li = await GoogleB.CrossInAppBilling.Current.GetPurchasesAsync(GetIABType(tipo));
 
             return li.Select(p => new Producto {
-                    ProductId = p.ProductId,
-                    State = GetIABState(p.State)
+                    Sku = p.ProductId,
+                    Estado = GetIABState(p.State)
                 }).ToList();
         }
 
@@ -89,8 +84,7 @@ namespace Antenas.Forms.Droid.Services
             // before reading the order.
             return (purchase != null) ?
                 new Compra {
-                    OrderId = purchase.Id,
-                    State = GetIABState(purchase.State),
+                    Estado = GetIABState(purchase.State),
                     Token = purchase.PurchaseToken
                 } :
                 null;
@@ -108,8 +102,8 @@ namespace Antenas.Forms.Droid.Services
 
             return (p != null) ?
                 new Producto {
-                    ProductId = p.ProductId,
-                    LocalizedPrice = p.LocalizedPrice
+                    Sku = p.ProductId,
+                    PrecioLocalizado = p.LocalizedPrice
                 } :
                 null;
         }

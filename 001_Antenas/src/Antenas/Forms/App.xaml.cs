@@ -9,6 +9,9 @@ using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
 using Antenas.Forms;
 using Microsoft.AppCenter.Analytics;
+using Antenas.Forms.Services;
+using Antenas.Forms.ApiClient;
+using Azure.Core.Pipeline;
 
 namespace Antenas.Forms
 {
@@ -45,6 +48,24 @@ namespace Antenas.Forms
                     }
                 }
             }
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<MyNavigationPage>();
+            containerRegistry.RegisterForNavigation<MainPage>();
+            containerRegistry.RegisterForNavigation<PreferenciasPage>();
+            containerRegistry.RegisterForNavigation<SuscripcionPage>();
+            containerRegistry.RegisterForNavigation<AboutPage>();
+            containerRegistry.RegisterForNavigation<InitDialog>();
+
+            var opciones = new Services.DataService.MyClientOptions();
+            containerRegistry.RegisterInstance<IAntenasApiRestClient>(new AntenasApiRestClient(new ClientDiagnostics(opciones), Azure.Core.Pipeline.HttpPipelineBuilder.Build(opciones), Constantes.ApiUrl));
+            containerRegistry.RegisterSingleton<IDataService, DataService>();
+            containerRegistry.RegisterSingleton<IInAppBillingHelper, InAppBillingHelper>();
+            containerRegistry.RegisterSingleton<IAdsService, AdsService>();
+            containerRegistry.RegisterSingleton<IReviewService, ReviewService>();
+            containerRegistry.RegisterSingleton<ILocationService, LocationService>();
         }
 
         protected override void OnStart()

@@ -12,5 +12,6 @@ namespace Antenas.Forms.Models
         /// Precio is a number, while PrecioLocalizado is the text shown to the user.
         /// </summary>
         public string PrecioLocalizado { get; set; }
+        public Interfaces.TipoEstado Estado { get; set; }
     }
 }

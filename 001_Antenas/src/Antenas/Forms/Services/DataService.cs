@@ -220,7 +220,7 @@ namespace Antenas.Forms.Services
                             // The counter goes up before the skip checks, so skipped and failed
                             // logos still advance progress and the last one reports 1.
                             cnt++;
-                            string url = $"https://api.example/Images/Logos/{m.Logo}";
+                            string url = $"{Constantes.LogosUrl}{m.Logo}";
                             // Resolving the full path and requiring it to start with the cache
                             // root keeps a logo name containing ".." or a rooted path from writing
                             // outside the logos folder. Such entries are skipped.

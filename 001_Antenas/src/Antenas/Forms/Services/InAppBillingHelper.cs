@@ -67,7 +67,7 @@ namespace Antenas.Forms.Services
 
                     var purchases = await _inAppBilling.GetPurchasesAsync(purchaseTypeRemoveAds);
 
-                    if (purchases?.Any(p => p.ProductId == RemoveAdsId && p.State == TipoEstado.Comprado) == true)
+                    if (purchases?.Any(p => p.Sku == RemoveAdsId && p.Estado == TipoEstado.Comprado) == true)
                     {
                         _listener?.ItemPurchased(PurchaseType.RemoveAds);
                         _estaComprado = true;
@@ -97,7 +97,7 @@ namespace Antenas.Forms.Services
                 var tokenPendiente = Preferences.Get(IABPendingToken, String.Empty);
                 var marcadoCompleta = Preferences.Get(IABAcknowledged, false);
 
-                if (purchasesDS?.Any(p => p.ProductId == DevSupportId && p.State == TipoEstado.Comprado) == true)
+                if (purchasesDS?.Any(p => p.Sku == DevSupportId && p.Estado == TipoEstado.Comprado) == true)
                 {
                     //PAGADO PERO TODAVIA NO HAS ACUNOWLEDGED
                     if (!string.IsNullOrEmpty(tokenPendiente) && marcadoCompleta == false)
@@ -159,7 +159,7 @@ namespace Antenas.Forms.Services
 
                 if (purchase != null)
                 {
-                    switch (purchase.State)
+                    switch (purchase.Estado)
                     {
                         case TipoEstado.Pendiente:
                             {
@@ -241,7 +241,7 @@ namespace Antenas.Forms.Services
                 var info = await _inAppBilling.GetProductInfoAsync(purchaseTypeDevSupport, DevSupportId);
                 if (info != null)
                 {
-                    valor = info.LocalizedPrice ?? "";
+                    valor = info.PrecioLocalizado ?? "";
                 }
             }
             catch (Exception)

@@ -361,7 +361,7 @@ namespace Antenas.Forms.ViewModels
 
             _ = Task.Run(async () =>
             {
-                await _dataService.DescargarLogos();
+                await _dataService.DescargarLogos(null, false);
                 await _dataService.Refrescar(false);
             });
         }
@@ -413,7 +413,7 @@ namespace Antenas.Forms.ViewModels
                 south,
                 north,
                 pais,
-                radio: null,
+                mccMncId: null,
                 origen: (Forms.ApiClient.Models.Origen)origen,
                 mcc: _mcc,
                 mnc: _mnc,

@@ -25,6 +25,7 @@ namespace Antenas.Forms.ViewModels
 		public PreferenciasPageViewModel(INavigationService navigationService, IDataService dataService) : base(navigationService)
 		{
 			_dataService = dataService;
+			Origenes = new ObservableCollection<string>(Enum.GetNames(typeof(Antenas.Model.Models.Origen)));
 		}
 
 		private ObservableCollection<Pais> _paises;
@@ -105,7 +106,7 @@ namespace Antenas.Forms.ViewModels
 				// source was selected.
 				if (PaisSeleccionado.CountryCode == "CL")
                 {
-					OrigenSeleccionado = Origenes[(int)Constantes.Origen.Chile];
+					OrigenSeleccionado = Origenes[(int)Antenas.Model.Models.Origen.Chile];
 				}
 
 				LlenarMccMnc();
@@ -141,10 +142,10 @@ namespace Antenas.Forms.ViewModels
 			switch (OrigenSeleccionado)
 			{
 				case "Chile":
-					Preferences.Set("Origen", (int)Constantes.Origen.Chile);
+					Preferences.Set("Origen", (int)Antenas.Model.Models.Origen.Chile);
 					break;
 				case "OpenCellId":
-					Preferences.Set("Origen", (int)Constantes.Origen.OpenCellId);
+					Preferences.Set("Origen", (int)Antenas.Model.Models.Origen.OpenCellId);
 					break;
 			}
 			
@@ -153,11 +154,11 @@ namespace Antenas.Forms.ViewModels
 				Preferences.Set("Pais", PaisSeleccionado.CountryCode);
 				if (PaisSeleccionado.Latitude != null)
 				{
-					Preferences.Set("PaisDefaultLat", (double)PaisSeleccionado.Latitude);
+					Preferences.Set("PaisDefaultLat", (float)PaisSeleccionado.Latitude);
 				}
 				if (PaisSeleccionado.Longitude != null)
 				{
-					Preferences.Set("PaisDefaultLng", (double)PaisSeleccionado.Longitude);
+					Preferences.Set("PaisDefaultLng", (float)PaisSeleccionado.Longitude);
 				}
 			}
 

@@ -8,7 +8,6 @@ using Prism.Navigation;
 
 using Xamarin.Forms;
 
-using Antenas.Forms.Helpers;
 using Antenas.Forms.Interfaces;
 
 using Acr.UserDialogs;

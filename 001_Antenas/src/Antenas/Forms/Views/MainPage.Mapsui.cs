@@ -11,7 +11,6 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Antenas.Forms.Common;
 using Antenas.Forms.Controls;
 using Antenas.Forms.Extensions;
 using Antenas.Forms.Interfaces;
@@ -23,17 +22,16 @@ using Mapsui.Layers;
 using Mapsui.Projection;
 using Mapsui.Providers;
 using Mapsui.Rendering.Skia;
-using Mapsui.UI.Forms.Extensions;
 using Mapsui.Utilities;
 using Mapsui.Widgets;
 using Mapsui.Widgets.ScaleBar;
 using Mapsui.Widgets.Zoom;
 using Prism.Mvvm;
-using Rg.Plugins.Popup.Extensions;
 using SkiaSharp;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Location = Xamarin.Essentials.Location;
+using Map = Mapsui.Map;
 
 namespace Antenas.Forms.Views {
     public partial class MainPage {

@@ -5,7 +5,6 @@ using Antenas.Forms.Resources;
 using Antenas.Forms.ViewModels;
 using Mapsui.UI.Forms;
 using Prism.Mvvm;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Position = Mapsui.UI.Forms.Position;
 

@@ -1,0 +1,20 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Antenas.Forms.Extensions
+{
+    /// <summary>
+    /// An image embedded in the app, by its resource name.
+    /// </summary>
+    [ContentProperty(nameof(Source))]
+    public class ImageResourceExtension : IMarkupExtension<ImageSource>
+    {
+        public string Source { get; set; }
+
+        public ImageSource ProvideValue(IServiceProvider serviceProvider) =>
+            Source == null ? null : ImageSource.FromResource(Source, typeof(ImageResourceExtension).Assembly);
+
+        object IMarkupExtension.ProvideValue(IServiceProvider serviceProvider) => ProvideValue(serviceProvider);
+    }
+}
