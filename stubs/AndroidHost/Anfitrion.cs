@@ -227,13 +227,14 @@ namespace AndroidHost
         /// <summary>Waits until the app has been quiet for a while, raising appearing as pages change.</summary>
         public void Asentar()
         {
-            var limite = DateTime.UtcNow + TimeSpan.FromSeconds(60);
+            var inicio = DateTime.UtcNow;
+            var limite = inicio + TimeSpan.FromSeconds(60);
             do
             {
                 Thread.Sleep(100);
                 _ui.Ejecutar(Aparecer);
             }
-            while (DateTime.UtcNow - _ui.UltimaActividad < Calma && DateTime.UtcNow < limite);
+            while (DateTime.UtcNow - (_ui.UltimaActividad > inicio ? _ui.UltimaActividad : inicio) < Calma && DateTime.UtcNow < limite);
         }
 
         /// <summary>The page the user sees: the top of the navigation stack.</summary>

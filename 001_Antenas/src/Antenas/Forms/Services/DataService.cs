@@ -63,7 +63,8 @@ namespace Antenas.Forms.Services
                     {
                         paises.Add(Pais.DeserializePais(json));
                     }
-                    _paises = paises;
+                    // The lists kept in the cache are newer than the offline data.
+                    _paises ??= paises;
                 }
                 var paisesStream = assembly.GetManifestResourceStream("Antenas.Forms.Resources.mccmnc.zip");
                 using (var zipArchive = new ZipArchive(paisesStream))
@@ -74,7 +75,7 @@ namespace Antenas.Forms.Services
                     {
                         mccMnc.Add(MccMnc.DeserializeMccMnc(json));
                     }
-                    _mccMnc = mccMnc;
+                    _mccMnc ??= mccMnc;
                 }
             }
             catch(Exception e)
