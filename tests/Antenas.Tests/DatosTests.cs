@@ -24,7 +24,7 @@ namespace Antenas.Tests
             {
                 conApi.Iniciar();
                 datos = conApi.Datos;
-                Assert.Contains("730-06: Telsur", conApi.Ejecutar("tap Preferencias"));
+                Assert.Contains("730-06: Telsur", conApi.Ejecutar("wait 3", "tap Preferencias"));
             }
 
             using var sinApi = new Telefono(gps: "-33.44,-70.65", datos: datos);

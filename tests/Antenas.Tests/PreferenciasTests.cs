@@ -1,0 +1,44 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Antenas.Tests
+{
+    public class PreferenciasTests
+    {
+        [Fact]
+        public void J6_LasPreferenciasFiltranElMapaYSeGuardan()
+        {
+            string datos;
+            using (var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url))
+            {
+                datos = telefono.Datos;
+                telefono.Iniciar();
+                telefono.Ejecutar("tap Preferencias", "pick 1 OpenCellId");
+                Assert.Contains("picker 3: Todos (Todos, 722-010: Movistar", telefono.Ejecutar("pick 2 Argentina"));
+                Assert.Contains("picker 1: Chile (Chile, OpenCellId)", telefono.Ejecutar("pick 2 Chile"));
+
+                telefono.Ejecutar("pick 3 730-03: Claro", "back");
+                var mapa = telefono.Ejecutar("map -33.4446 -70.6535 13");
+                Assert.Matches(new Regex(@"map: .* [1-9]\d* pins"), mapa);
+                Assert.DoesNotMatch(new Regex(@"pin \d+: 730-0[^3]"), mapa);
+            }
+
+            using var otra = new Telefono(gps: "-33.44,-70.65", api: Api.Url, datos: datos);
+            otra.Iniciar();
+            var preferencias = otra.Ejecutar("tap Preferencias");
+            Assert.Contains("picker 1: Chile", preferencias);
+            Assert.Contains("picker 2: Chile", preferencias);
+            Assert.Contains("picker 3: 730-03: Claro", preferencias);
+        }
+
+        [Fact]
+        public void J7_RefrescarLaBaseDeDatosLlegaAlCienYSeCierra()
+        {
+            using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);
+            telefono.Iniciar();
+            var pantalla = telefono.Ejecutar("tap Preferencias", "tap Refrescar base de datos");
+            Assert.EndsWith("== PreferenciasPage", pantalla.Substring(0, pantalla.LastIndexOf("\nlabel: Servicios")).TrimEnd());
+            Assert.DoesNotContain("alert:", pantalla);
+        }
+    }
+}
