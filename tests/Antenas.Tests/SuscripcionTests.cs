@@ -11,6 +11,7 @@ namespace Antenas.Tests
             Tienda.ProximaCompra = null;
             Tienda.Compras.Clear();
             Tienda.Conecta = true;
+            Tienda.Acusadas.Clear();
         }
 
         [Fact]
@@ -24,7 +25,17 @@ namespace Antenas.Tests
             Assert.Contains("alert: Mensaje | La compra no se completó", telefono.Ejecutar("tap Suscribirme"));
             Assert.Contains("alert: Error | No tienes una suscripción activa.", telefono.Ejecutar("accept", "tap Restaurar compras"));
             Assert.Contains("device: browser https://empresa.example/terminos", telefono.Ejecutar("accept", "tap Términos de uso"));
+            Assert.Contains("device: browser https://empresa.example/privacidad", telefono.Ejecutar("tap Política de privacidad"));
             Assert.Contains("ad banner", telefono.Ejecutar("back"));
+        }
+
+        [Fact]
+        public void J8_RestaurarUnaCompraExistenteQuitaLaPublicidad()
+        {
+            Tienda.Compras.Add(new InAppBillingPurchase { ProductId = "devsupport", State = PurchaseState.Purchased, PurchaseToken = "t1" });
+            using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);
+            telefono.Iniciar();
+            Assert.Contains("alert: Listo | Tus compras fueron restauradas.", telefono.Ejecutar("tap Quitar publicidad", "tap Restaurar compras"));
         }
 
         [Fact]
