@@ -8,6 +8,7 @@ using System.Threading;
 using Antenas.Forms;
 using Antenas.Forms.Controls;
 using Antenas.Forms.Droid;
+using Antenas.Forms.Extensions;
 using Prism.Ioc;
 using Mapsui.Projection;
 using Mapsui.UI.Forms;
@@ -315,7 +316,7 @@ namespace AndroidHost
         private static void Mapa(MapView map)
         {
             var centro = SphericalMercator.ToLonLat(map.Viewport.Center.X, map.Viewport.Center.Y);
-            var zoom = Math.Round(Math.Log(map.Map.Resolutions[0] / map.Viewport.Resolution, 2));
+            var zoom = map.Viewport.Resolution.ToZoomLevel();
             var yo = map.MyLocationLayer.MyLocation;
             Console.WriteLine(string.Format(Inv, "map: centre {0:0.####},{1:0.####} zoom {2}, me {3:0.####},{4:0.####}, {5} pins",
                 centro.Y, centro.X, zoom, yo.Latitude, yo.Longitude, map.Pins.Count));
