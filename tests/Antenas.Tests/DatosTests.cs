@@ -30,6 +30,10 @@ namespace Antenas.Tests
             using var sinApi = new Telefono(gps: "-33.44,-70.65", datos: datos);
             sinApi.Iniciar();
             Assert.Contains("730-06: Telsur", sinApi.Ejecutar("tap Preferencias"));
+            // A refresh whose downloads fail ends once the retries give up, and keeps the lists.
+            var refresco = sinApi.Ejecutar("tap Refrescar base de datos", "wait 25");
+            Assert.StartsWith("== PreferenciasPage", refresco.Substring(refresco.LastIndexOf("== ")));
+            Assert.Contains("730-06: Telsur", refresco);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -39,6 +40,24 @@ namespace Antenas.Tests
             var pantalla = telefono.Ejecutar("tap Preferencias", "tap Refrescar base de datos");
             Assert.EndsWith("== PreferenciasPage", pantalla.Substring(0, pantalla.LastIndexOf("\nlabel: Servicios")).TrimEnd());
             Assert.DoesNotContain("alert:", pantalla);
+        }
+
+        [Fact]
+        public void J7_SiLaInicializacionFallaSeReintentaOSeCancelaConAdvertencia()
+        {
+            using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);
+            telefono.Iniciar();
+            telefono.Ejecutar("wait 3");
+            // A folder where the cache file goes: the cache can no longer be written.
+            var cache = Path.Combine(telefono.Datos, "Antenas", "MonkeyCacheFS", "paises.json");
+            File.Delete(cache);
+            Directory.CreateDirectory(cache);
+
+            const string error = "alert: Error | No se pudo inicializar la base de datos. [Reintentar] [Cancelar]";
+            Assert.Contains(error, telefono.Ejecutar("tap Preferencias", "tap Refrescar base de datos"));
+            Assert.Contains(error, telefono.Ejecutar("accept"));
+            Assert.Contains("alert: Advertencia | La aplicación no terminó de inicializar", telefono.Ejecutar("cancel"));
+            Assert.Contains("== PreferenciasPage", telefono.Ejecutar("accept"));
         }
     }
 }
