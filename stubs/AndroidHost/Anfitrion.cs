@@ -315,11 +315,11 @@ namespace AndroidHost
 
         private static void Mapa(MapView map)
         {
-            var centro = SphericalMercator.ToLonLat(map.Viewport.Center.X, map.Viewport.Center.Y);
+            var centro = map.Viewport.Center.ToLatLng();
             var zoom = map.Viewport.Resolution.ToZoomLevel();
             var yo = map.MyLocationLayer.MyLocation;
             Console.WriteLine(string.Format(Inv, "map: centre {0:0.####},{1:0.####} zoom {2}, me {3:0.####},{4:0.####}, {5} pins",
-                centro.Y, centro.X, zoom, yo.Latitude, yo.Longitude, map.Pins.Count));
+                centro.lat, centro.lng, zoom, yo.Latitude, yo.Longitude, map.Pins.Count));
             int n = 0;
             foreach (var pin in map.Pins.ToList())
             {

@@ -27,11 +27,12 @@ namespace AntenasApi
             var antenas = Leer("antenas");
             double D(JsonObject o, string k) => o[k].GetValue<double>();
             string S(JsonObject o, string k) => o[k]?.GetValue<string>();
-
-            app.MapGet("/api/antenas/paises", () => Results.Json(paises.Select(p => new
+            object Pais(JsonObject p) => new
             {
                 countryCode = S(p, "countryCode"), countryName = S(p, "countryName"), latitude = D(p, "latitude"), longitude = D(p, "longitude")
-            })));
+            };
+
+            app.MapGet("/api/antenas/paises", () => Results.Json(paises.Select(Pais)));
 
             app.MapGet("/api/antenas/mccmnc", (string countryCode) =>
                 Results.Json(mccmnc.Where(m => countryCode == null || S(m, "countryCode") == countryCode)));
@@ -55,10 +56,7 @@ namespace AntenasApi
                 var pais = paises.Where(p => latitude >= D(p, "minLat") && latitude <= D(p, "maxLat") && longitude >= D(p, "minLng") && longitude <= D(p, "maxLng"))
                                  .OrderBy(p => (D(p, "maxLat") - D(p, "minLat")) * (D(p, "maxLng") - D(p, "minLng")))
                                  .FirstOrDefault();
-                return pais == null ? Results.NotFound() : Results.Json(new
-                {
-                    countryCode = S(pais, "countryCode"), countryName = S(pais, "countryName"), latitude = D(pais, "latitude"), longitude = D(pais, "longitude")
-                });
+                return pais == null ? Results.NotFound() : Results.Json(Pais(pais));
             });
 
             app.MapGet("/Images/Logos/{logo}", (string logo) =>

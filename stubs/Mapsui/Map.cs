@@ -39,7 +39,7 @@ namespace Mapsui
     public class Map
     {
         /// <summary>Web-mercator resolutions (metres per pixel) of zoom levels 0 to 20.</summary>
-        private static readonly IReadOnlyList<double> NivelesZoom =
+        internal static readonly IReadOnlyList<double> NivelesZoom =
             Enumerable.Range(0, 21).Select(z => 2 * Math.PI * 6378137 / 256 / Math.Pow(2, z)).ToList();
 
         public string CRS { get; set; }

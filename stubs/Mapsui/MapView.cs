@@ -80,7 +80,7 @@ namespace Mapsui.UI.Forms
         public event PropertyChangedEventHandler ViewportChanged;
 
         public MPoint Center { get; private set; } = new MPoint(0, 0);
-        public double Resolution { get; private set; } = 2 * Math.PI * 6378137 / 256;
+        public double Resolution { get; private set; } = Map.NivelesZoom[0];
 
         public MRect Extent => new MRect(Center.X - Ancho / 2 * Resolution, Center.Y - Alto / 2 * Resolution,
                                          Center.X + Ancho / 2 * Resolution, Center.Y + Alto / 2 * Resolution);

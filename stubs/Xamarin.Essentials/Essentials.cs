@@ -85,11 +85,7 @@ namespace Xamarin.Essentials
 
     public static class Geolocation
     {
-        public static Task<Location> GetLastKnownLocationAsync()
-        {
-            Comprobar();
-            return Task.FromResult(Telefono.Posicion);
-        }
+        public static Task<Location> GetLastKnownLocationAsync() => GetLocationAsync();
 
         public static Task<Location> GetLocationAsync() => GetLocationAsync(new GeolocationRequest());
 
