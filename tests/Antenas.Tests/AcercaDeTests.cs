@@ -36,6 +36,7 @@ namespace Antenas.Tests
 
             using var segunda = new Telefono(gps: "-33.44,-70.65", api: Api.Url, datos: datos);
             Assert.Contains("device: review sheet opened", segunda.Iniciar());
+            Assert.DoesNotContain("device: review", segunda.Ejecutar("tap Acerca de", "back"));
         }
     }
 }

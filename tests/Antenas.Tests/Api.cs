@@ -1,5 +1,6 @@
 using System.Linq;
 using AntenasApi;
+using Microsoft.AspNetCore.Builder;
 
 namespace Antenas.Tests
 {
@@ -15,14 +16,18 @@ namespace Antenas.Tests
                 lock (typeof(Api))
                 {
                     if (_url == null)
-                    {
-                        var app = ApiAntenas.Crear(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default", "Warning" });
-                        app.StartAsync().GetAwaiter().GetResult();
-                        _url = app.Urls.First();
-                    }
+                        _url = Iniciar("http://127.0.0.1:0").Urls.First();
                     return _url;
                 }
             }
+        }
+
+        /// <summary>Starts one more instance, e.g. on the address of an API that was down.</summary>
+        public static WebApplication Iniciar(string url)
+        {
+            var app = ApiAntenas.Crear(new[] { "--urls", url, "--Logging:LogLevel:Default", "Warning" });
+            app.StartAsync().GetAwaiter().GetResult();
+            return app;
         }
     }
 }

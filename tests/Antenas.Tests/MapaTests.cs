@@ -1,6 +1,10 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using Antenas.Forms.ViewModels;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Antenas.Tests
@@ -36,6 +40,33 @@ namespace Antenas.Tests
             var buenosAires = telefono.Ejecutar("map -34.6037 -58.3816 13");
             Assert.Contains("map: centre -34.6037,-58.3816 zoom 13", buenosAires);
             Assert.Contains(", 0 pins", buenosAires);
+        }
+
+        [Fact]
+        public void J2_ElAvisoRefrescarMapaRecargaAunqueElMapaNoSeMueva()
+        {
+            using var telefono = new Telefono(gps: Santiago, api: Api.Url);
+            Assert.Contains("pin 1: 730-02", telefono.Iniciar());
+            telefono.Ejecutar("tap Preferencias", "pick 3 730-03: Claro", "back");
+
+            var vm = (MainPageViewModel)((NavigationPage)Application.Current.MainPage).CurrentPage.BindingContext;
+            MessagingCenter.Send(vm, "RefrescarMapa");
+            Assert.Contains("map: centre -33.44,-70.65 zoom 16, me -33.44,-70.65, 0 pins", telefono.Ejecutar("wait 1"));
+        }
+
+        [Fact]
+        public void J2_SiLaCargaFallaLaSiguienteEnElMismoLugarCarga()
+        {
+            var escucha = new TcpListener(IPAddress.Loopback, 0);
+            escucha.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)escucha.LocalEndpoint).Port}";
+            escucha.Stop();
+
+            using var telefono = new Telefono(gps: Santiago, api: url);
+            // The API is down until the app's own retries give up.
+            Assert.Contains("alert: Error | Elige un país", telefono.Iniciar() + telefono.Ejecutar("wait 10"));
+            using var api = Api.Iniciar(url);
+            Assert.Matches(new Regex(@"zoom 13, .* [1-9]\d* pins"), telefono.Ejecutar("accept", "back", "map -33.44 -70.65 13"));
         }
     }
 }

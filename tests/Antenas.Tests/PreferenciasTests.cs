@@ -30,6 +30,8 @@ namespace Antenas.Tests
             Assert.Contains("picker 1: Chile", preferencias);
             Assert.Contains("picker 2: Chile", preferencias);
             Assert.Contains("picker 3: 730-03: Claro", preferencias);
+            // Another country's list does not hold the saved carrier, so it is no longer saved.
+            Assert.Contains("picker 3: Todos (Todos, 722-010", otra.Ejecutar("pick 2 Argentina", "back", "tap Preferencias"));
         }
 
         [Fact]

@@ -78,14 +78,14 @@ namespace Antenas.Forms
                       typeof(Analytics), typeof(Crashes));
         }
 
-        protected override void OnResume()
+        protected override async void OnResume()
         {
             base.OnResume();
             try
             {
                 // Resolution or start failures are caught and reported, so resuming never crashes
                 // the app.
-                Container.Resolve<ILocationService>().Iniciar();
+                await Container.Resolve<ILocationService>().Iniciar();
             }
             catch(Exception x)
             {

@@ -186,7 +186,7 @@ namespace Antenas.Forms.Services
             {
                 _descargandoLogos = true;
 
-                var cl = new HttpClient();
+                using var cl = new HttpClient();
                 var cacheDir = Path.Combine(FileSystem.CacheDirectory, LOGOS_DIR);
                 if (!Directory.Exists(cacheDir))
                 {

@@ -55,7 +55,7 @@ namespace Antenas.Forms.Services
                 {
                     await _nativeReviewService.RequestReview(false);                   
                 }
-                Preferences.Set(AppRateKey, lastDateAppRate);
+                Preferences.Set(AppRateKey, DateTime.Now + TimeSpan.FromDays(7));
             }
         }
     }

@@ -417,7 +417,7 @@ namespace Antenas.Forms.ViewModels
                 origen: (Forms.ApiClient.Models.Origen)origen,
                 mcc: _mcc,
                 mnc: _mnc,
-                cancellationToken: default
+                cancellationToken: token
             );
 
             sw.Stop();

@@ -85,8 +85,8 @@ namespace Antenas.Forms.ViewModels
 			PaisSeleccionado = Paises.FirstOrDefault(p => p.CountryCode == psel);
 
 			int origen = Preferences.Get("Origen", 1);
-			// The stored int is used as an index into Origenes, which must already be filled
-			// before Initialize runs; a missing list or an out-of-range value throws here.
+			// The stored int is used as an index into Origenes, filled in the constructor; an
+			// out-of-range value throws here.
 			OrigenSeleccionado = Origenes[origen];
 
 			LocationServices = Preferences.Get("ServiciosUbicacion", true);
@@ -126,9 +126,9 @@ namespace Antenas.Forms.ViewModels
 
 			if (!string.IsNullOrEmpty(mcc) && !string.IsNullOrEmpty(mnc))
             {
-				// Looked up by the saved codes rather than taken from the list just built, so it
-				// may not be one of its items.
-				MccMncSeleccionado = _dataService.GetMccMnc(mcc, mnc);
+				// Taken from the list just built, so a carrier of another country falls back to the
+				// blank entry.
+				MccMncSeleccionado = MccMnc.FirstOrDefault(m => m.Mcc == mcc && m.Mnc == mnc) ?? MccMnc[0];
 			}
 			else
             {

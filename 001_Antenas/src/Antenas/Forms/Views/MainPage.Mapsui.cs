@@ -26,6 +26,7 @@ using Mapsui.Utilities;
 using Mapsui.Widgets;
 using Mapsui.Widgets.ScaleBar;
 using Mapsui.Widgets.Zoom;
+using Microsoft.AppCenter.Crashes;
 using Prism.Mvvm;
 using SkiaSharp;
 using Xamarin.Essentials;
@@ -97,7 +98,9 @@ namespace Antenas.Forms.Views {
             MessagingCenter.Subscribe<MainPageViewModel, CentrarMapaMessage>(this, "CentrarMapa", (model, msg) => CentrarMapa(msg));
             MessagingCenter.Subscribe<MainPageViewModel>(this, "RefrescarMapa", async model => {
                 // A fresh token that nothing cancels lets this refresh run to the end, independent
-                // of the throttled viewport pipeline.
+                // of the throttled viewport pipeline. The last center is forgotten, so the pins are
+                // reloaded even when the map has not moved.
+                _lastLatLng = new LatLng();
                 await RefrescarAntenas(new CancellationTokenSource().Token);
             });
 
@@ -116,8 +119,13 @@ namespace Antenas.Forms.Views {
             try {
                 var filteredEvent = await ProcesarMapCenterChanged(token);
                 antenas = filteredEvent;
-            } catch (Exception) {
-                // NoOp
+            } catch (Exception ex) {
+                // A failed load forgets the last center, so a later refresh at the same position
+                // loads again; a cancelled one leaves it to the newer refresh.
+                if (!token.IsCancellationRequested) {
+                    _lastLatLng = new LatLng();
+                    Crashes.TrackError(ex);
+                }
             }
 
             if (antenas != null) {
@@ -247,8 +255,8 @@ namespace Antenas.Forms.Views {
 
             var boundingBox = Mapa.Viewport.Extent;
             var list = (await _vm.LoadAntenasBbox(center, boundingBox.ToLLRect(), s)).ToList();
-            // A cancelled load returns null, so a newer refresh is the only one that replaces the
-            // pins.
+            // A load cancelled while running throws, and one cancelled after it ended returns null,
+            // so a newer refresh is the only one that replaces the pins.
             if (list == null || s.IsCancellationRequested)
                 return null;
 
@@ -359,7 +367,7 @@ namespace Antenas.Forms.Views {
             // When the logo file is not in the cache folder, null is returned and the pin keeps
             // only the base antenna icon.
             if (File.Exists(fn)) {
-                var image = SKBitmap.Decode(fn);
+                using var image = SKBitmap.Decode(fn);
                 // The 76 px size matches 128 × logoScale rounded down, so the logo fits the
                 // clipped circle when drawn at the offset in GetPin.
                 var scaled = new SKBitmap(76, 76, SKColorType.Argb4444, SKAlphaType.Premul);
@@ -381,8 +389,8 @@ namespace Antenas.Forms.Views {
 
             // Create a offscreen SKBitmap and SKCanvas to draw on
             // Crear un nuevo bitmap a partir de iconoAntena y colocar el logo de la operadora en el centro del circulo.
-            SKBitmap pinBitmap = new SKBitmap(logoInfo);
-            SKCanvas canvas = new SKCanvas(pinBitmap);
+            using SKBitmap pinBitmap = new SKBitmap(logoInfo);
+            using SKCanvas canvas = new SKCanvas(pinBitmap);
             // Create anti-aliased paint
             using var paint = new SKPaint {IsAntialias = true};
 
