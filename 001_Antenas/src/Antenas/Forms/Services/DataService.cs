@@ -244,7 +244,7 @@ namespace Antenas.Forms.Services
                         }
                         finally
                         {
-                            progreso?.Invoke((float)cnt / (float)total);
+                            progreso?.Invoke((float)cnt / total);
                         }
                     }
                 }

@@ -20,9 +20,6 @@ namespace Antenas.Forms.Services
 
         public async Task AskForReview()
         {
-            _ = string.Empty;
-            _ = AppInfo.PackageName;
-
             if (Preferences.Get(AppRateDontAskAgainKey, false))
             {
                 return;

@@ -17,7 +17,6 @@ using Antenas.Model.Models;
 using System.Threading;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
-using System.Diagnostics;
 
 namespace Antenas.Forms.ViewModels
 {
@@ -400,27 +399,19 @@ namespace Antenas.Forms.ViewModels
             var north = bounds.nw.lat > bounds.se.lat ? bounds.nw.lat : bounds.se.lat;
             var south = bounds.nw.lng > bounds.se.lng ? bounds.nw.lng : bounds.se.lng;
 
-            // Null country is passed through, leaving the filter to the API.
-            var pais = PaisSeleccionado ?? null;
-            var origen = (int)OrigenSeleccionado;
-
-            var sw = new Stopwatch();
-            sw.Start();
-
             var lista = await _client.AntenasCercanasAsync(
                 east,
                 west,
                 south,
                 north,
-                pais,
+                // Null country is passed through, leaving the filter to the API.
+                PaisSeleccionado,
                 mccMncId: null,
-                origen: (Forms.ApiClient.Models.Origen)origen,
+                origen: (int)OrigenSeleccionado,
                 mcc: _mcc,
                 mnc: _mnc,
                 cancellationToken: token
             );
-
-            sw.Stop();
 
             // Id, MccMncId, Latitud and Longitud are read with .Value, so a missing one throws; an
             // unknown MccMnc id only leaves the operator fields null.

@@ -117,8 +117,7 @@ namespace Antenas.Forms.Views {
         private async Task RefrescarAntenas(CancellationToken token) {
             IEnumerable<Antena> antenas = null;
             try {
-                var filteredEvent = await ProcesarMapCenterChanged(token);
-                antenas = filteredEvent;
+                antenas = await ProcesarMapCenterChanged(token);
             } catch (Exception ex) {
                 // A failed load forgets the last center, so a later refresh at the same position
                 // loads again; a cancelled one leaves it to the newer refresh.
@@ -385,7 +384,7 @@ namespace Antenas.Forms.Views {
                 return pins[(mcc, mnc)];
 
             // A null logo name skips the logo step, leaving the plain antenna icon.
-            string logo = ((MainPageViewModel)BindingContext).GetLogo(mcc, mnc);
+            string logo = _vm.GetLogo(mcc, mnc);
 
             // Create a offscreen SKBitmap and SKCanvas to draw on
             // Crear un nuevo bitmap a partir de iconoAntena y colocar el logo de la operadora en el centro del circulo.
