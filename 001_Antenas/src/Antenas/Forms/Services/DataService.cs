@@ -54,8 +54,8 @@ namespace Antenas.Forms.Services
             {
                 _inicializando = true;
                 var assembly = typeof(DataService).GetTypeInfo().Assembly;
-                var mccMncStream = assembly.GetManifestResourceStream("Antenas.Forms.Resources.paises.zip");
-                using (var zipArchive = new ZipArchive(mccMncStream))
+                var paisesStream = assembly.GetManifestResourceStream("Antenas.Forms.Resources.paises.zip");
+                using (var zipArchive = new ZipArchive(paisesStream))
                 using (var doc = await JsonDocument.ParseAsync(zipArchive.GetEntry("paises.json").Open()).ConfigureAwait(false))
                 {
                     var paises = new List<Pais>();
@@ -66,8 +66,8 @@ namespace Antenas.Forms.Services
                     // The lists kept in the cache are newer than the offline data.
                     _paises ??= paises;
                 }
-                var paisesStream = assembly.GetManifestResourceStream("Antenas.Forms.Resources.mccmnc.zip");
-                using (var zipArchive = new ZipArchive(paisesStream))
+                var mccMncStream = assembly.GetManifestResourceStream("Antenas.Forms.Resources.mccmnc.zip");
+                using (var zipArchive = new ZipArchive(mccMncStream))
                 using (var doc = await JsonDocument.ParseAsync(zipArchive.GetEntry("mccmnc.json").Open()).ConfigureAwait(false))
                 {
                     var mccMnc = new List<MccMnc>();

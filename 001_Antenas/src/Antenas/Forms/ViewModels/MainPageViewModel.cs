@@ -394,15 +394,15 @@ namespace Antenas.Forms.ViewModels
         {
             // Each bound is the min or max of the two corners, so the rectangle can be given in
             // either corner order.
-            var west = bounds.nw.lat < bounds.se.lat ? bounds.nw.lat : bounds.se.lat;
-            var east = bounds.nw.lng < bounds.se.lng ? bounds.nw.lng : bounds.se.lng;
+            var south = bounds.nw.lat < bounds.se.lat ? bounds.nw.lat : bounds.se.lat;
+            var west = bounds.nw.lng < bounds.se.lng ? bounds.nw.lng : bounds.se.lng;
             var north = bounds.nw.lat > bounds.se.lat ? bounds.nw.lat : bounds.se.lat;
-            var south = bounds.nw.lng > bounds.se.lng ? bounds.nw.lng : bounds.se.lng;
+            var east = bounds.nw.lng > bounds.se.lng ? bounds.nw.lng : bounds.se.lng;
 
             var lista = await _client.AntenasCercanasAsync(
-                east,
                 west,
                 south,
+                east,
                 north,
                 // Null country is passed through, leaving the filter to the API.
                 PaisSeleccionado,

@@ -233,7 +233,7 @@ namespace Antenas.Forms.Views {
             return map;
         }
 
-        async Task<IEnumerable<Antena>> ProcesarMapCenterChanged(CancellationToken s) {
+        async Task<IEnumerable<Antena>> ProcesarMapCenterChanged(CancellationToken token) {
             if (Mapa.Viewport == null)
                 return null;
 
@@ -253,10 +253,10 @@ namespace Antenas.Forms.Views {
             }
 
             var boundingBox = Mapa.Viewport.Extent;
-            var list = (await _vm.LoadAntenasBbox(center, boundingBox.ToLLRect(), s)).ToList();
+            var list = (await _vm.LoadAntenasBbox(center, boundingBox.ToLLRect(), token)).ToList();
             // A load cancelled while running throws, and one cancelled after it ended returns null,
             // so a newer refresh is the only one that replaces the pins.
-            if (list == null || s.IsCancellationRequested)
+            if (list == null || token.IsCancellationRequested)
                 return null;
 
             // Without a GPS center, Distancia is left as the loaded value.
