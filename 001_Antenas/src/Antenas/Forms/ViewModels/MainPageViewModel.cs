@@ -77,7 +77,7 @@ namespace Antenas.Forms.ViewModels
                 PaisSeleccionado = null;
 
             if (Preferences.ContainsKey("Origen"))
-                OrigenSeleccionado = (Origen)Preferences.Get("Origen", 1);
+                OrigenSeleccionado = (Origen)Preferences.Get("Origen", (int)Origen.OpenCellId);
             else
                 OrigenSeleccionado = Origen.OpenCellId;
 
@@ -317,7 +317,7 @@ namespace Antenas.Forms.ViewModels
                                         if (PaisSeleccionado == "CL")
                                         {
                                             OrigenSeleccionado = Origen.Chile;
-                                            Preferences.Set("Origen", 0);
+                                            Preferences.Set("Origen", (int)Origen.Chile);
                                         }
                                     }
                                 }

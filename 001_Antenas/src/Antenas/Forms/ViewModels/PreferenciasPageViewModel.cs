@@ -84,7 +84,7 @@ namespace Antenas.Forms.ViewModels
 			Paises = new ObservableCollection<Pais>(paises);
 			PaisSeleccionado = Paises.FirstOrDefault(p => p.CountryCode == psel);
 
-			int origen = Preferences.Get("Origen", 1);
+			int origen = Preferences.Get("Origen", (int)Antenas.Model.Models.Origen.OpenCellId);
 			// The stored int is used as an index into Origenes, filled in the constructor; an
 			// out-of-range value throws here.
 			OrigenSeleccionado = Origenes[origen];

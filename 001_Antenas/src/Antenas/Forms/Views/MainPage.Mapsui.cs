@@ -16,6 +16,7 @@ using Antenas.Forms.Extensions;
 using Antenas.Forms.Interfaces;
 using Antenas.Forms.Models;
 using Antenas.Forms.Resources;
+using Antenas.Forms.Services;
 using Antenas.Forms.ViewModels;
 using Mapsui;
 using Mapsui.Layers;
@@ -350,19 +351,19 @@ namespace Antenas.Forms.Views {
                 iconoAntena = SKBitmap.Decode(stream);
 
             // Pre-alocate per-frame objects for the logo, to boost performance.
-            logoInfo = new SKImageInfo(128, 128) { AlphaType = SKAlphaType.Premul };
+            logoInfo = new SKImageInfo((int)iconoAntenaWidth, (int)iconoAntenaHeight) { AlphaType = SKAlphaType.Premul };
 
             logoPath = new SKPath();
             // This circle is centered at (64, 64) with radius 37.4, so it clips the logo area at
             // the middle of the 128 × 128 icon.
-            logoPath.AddCircle(128 / 2, 128 / 2, 37.4f, SKPathDirection.Clockwise);
+            logoPath.AddCircle(iconoAntenaWidth / 2, iconoAntenaHeight / 2, 37.4f, SKPathDirection.Clockwise);
         }
 
         SKBitmap GetBitmapLogo(string logo) {
             if (logos.ContainsKey(logo))
                 return logos[logo];
 
-            var fn = Path.Combine(FileSystem.CacheDirectory, "logos", logo);
+            var fn = Path.Combine(FileSystem.CacheDirectory, DataService.LOGOS_DIR, logo);
             // When the logo file is not in the cache folder, null is returned and the pin keeps
             // only the base antenna icon.
             if (File.Exists(fn)) {
@@ -410,7 +411,7 @@ namespace Antenas.Forms.Views {
                     canvas.DrawColor(SKColors.White, SKBlendMode.Src);
                     // The logo is centered on the 128 px icon. 128 × 0.6 = 76.8, so the offset is
                     // (128 − 76.8) / 2 = 25.6 px on each axis.
-                    var off = (128 - (128 * logoScale)) / 2;
+                    var off = (iconoAntenaWidth - (iconoAntenaWidth * logoScale)) / 2;
                     canvas.DrawBitmap(lb, new SKPoint(off, off), paint);
                 }
             }
