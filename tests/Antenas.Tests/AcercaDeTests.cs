@@ -9,7 +9,7 @@ namespace Antenas.Tests
         public void Dispose() => Movil.Fallas.Clear();
 
         [Fact]
-        public void J10_LlamaAbreElMapaYEscribeYAvisaSiNoPuede()
+        public void LlamaAbreElMapaYEscribeYAvisaSiNoPuede()
         {
             using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);
             telefono.Iniciar();
@@ -24,7 +24,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J11_PideLaResenaSoloCuandoPasoLaFecha()
+        public void PideLaResenaSoloCuandoPasoLaFecha()
         {
             string datos;
             using (var primera = new Telefono(gps: "-33.44,-70.65", api: Api.Url))

@@ -5,7 +5,7 @@ namespace Antenas.Tests
     public class DatosTests
     {
         [Fact]
-        public void J5_SinApiUsaLosPaisesYOperadoresQueTraeLaApp()
+        public void SinApiUsaLosPaisesYOperadoresQueTraeLaApp()
         {
             using var telefono = new Telefono();
             var inicio = telefono.Iniciar();
@@ -17,7 +17,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J5_ElRefrescoEnLineaQuedaEnElCacheTrasReiniciarSinApi()
+        public void ElRefrescoEnLineaQuedaEnElCacheTrasReiniciarSinApi()
         {
             string datos;
             using (var conApi = new Telefono(gps: "-33.44,-70.65", api: Api.Url))

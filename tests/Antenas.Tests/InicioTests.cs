@@ -5,7 +5,7 @@ namespace Antenas.Tests
     public class InicioTests
     {
         [Fact]
-        public void J1_ArrancaEnElMapaConSusTresBotones()
+        public void ArrancaEnElMapaConSusTresBotones()
         {
             using var telefono = new Telefono();
             var pantalla = telefono.Iniciar();

@@ -14,7 +14,7 @@ namespace Antenas.Tests
         private const string Santiago = "-33.44,-70.65";
 
         [Fact]
-        public void J2_CargaLasAntenasDeLaZonaVisibleConSuOperadorYDistancia()
+        public void CargaLasAntenasDeLaZonaVisibleConSuOperadorYDistancia()
         {
             using var telefono = new Telefono(gps: Santiago, api: Api.Url);
             var inicio = telefono.Iniciar();
@@ -32,7 +32,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J2_OtroLugarCargaSusAntenasYSoloLasDelPaisElegido()
+        public void OtroLugarCargaSusAntenasYSoloLasDelPaisElegido()
         {
             using var telefono = new Telefono(gps: Santiago, api: Api.Url);
             telefono.Iniciar();
@@ -43,7 +43,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J2_ElAvisoRefrescarMapaRecargaAunqueElMapaNoSeMueva()
+        public void ElAvisoRefrescarMapaRecargaAunqueElMapaNoSeMueva()
         {
             using var telefono = new Telefono(gps: Santiago, api: Api.Url);
             Assert.Contains("pin 1: 730-02", telefono.Iniciar());
@@ -55,7 +55,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J2_SiLaCargaFallaLaSiguienteEnElMismoLugarCarga()
+        public void SiLaCargaFallaLaSiguienteEnElMismoLugarCarga()
         {
             var escucha = new TcpListener(IPAddress.Loopback, 0);
             escucha.Start();

@@ -7,7 +7,7 @@ namespace Antenas.Tests
     public class PreferenciasTests
     {
         [Fact]
-        public void J6_LasPreferenciasFiltranElMapaYSeGuardan()
+        public void LasPreferenciasFiltranElMapaYSeGuardan()
         {
             string datos;
             using (var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url))
@@ -35,7 +35,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J7_RefrescarLaBaseDeDatosLlegaAlCienYSeCierra()
+        public void RefrescarLaBaseDeDatosLlegaAlCienYSeCierra()
         {
             using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);
             telefono.Iniciar();
@@ -45,7 +45,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J7_SiLaInicializacionFallaSeReintentaOSeCancelaConAdvertencia()
+        public void SiLaInicializacionFallaSeReintentaOSeCancelaConAdvertencia()
         {
             using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);
             telefono.Iniciar();

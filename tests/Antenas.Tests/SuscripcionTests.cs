@@ -15,7 +15,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J8_SinPagoLaSuscripcionNoSeActivaYLaPublicidadSigue()
+        public void SinPagoLaSuscripcionNoSeActivaYLaPublicidadSigue()
         {
             using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);
             Assert.Contains("ad banner", telefono.Iniciar() + telefono.Ejecutar("wait 2"));
@@ -30,7 +30,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J8_RestaurarUnaCompraExistenteQuitaLaPublicidad()
+        public void RestaurarUnaCompraExistenteQuitaLaPublicidad()
         {
             Tienda.Compras.Add(new InAppBillingPurchase { ProductId = "devsupport", State = PurchaseState.Purchased, PurchaseToken = "t1" });
             using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);
@@ -39,7 +39,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J8_J9_CompraPagadaQuitaLaPublicidad()
+        public void CompraPagadaQuitaLaPublicidad()
         {
             Tienda.ProximaCompra = PurchaseState.Purchased;
             using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);
@@ -53,7 +53,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J8_CompraPendienteAvisaYSinTiendaLoDice()
+        public void CompraPendienteAvisaYSinTiendaLoDice()
         {
             Tienda.ProximaCompra = PurchaseState.PaymentPending;
             using var telefono = new Telefono(gps: "-33.44,-70.65", api: Api.Url);

@@ -5,7 +5,7 @@ namespace Antenas.Tests
     public class UbicacionTests
     {
         [Fact]
-        public void J3_PermisoDenegadoOfreceAjustesYAlVolverConPermisoUbica()
+        public void PermisoDenegadoOfreceAjustesYAlVolverConPermisoUbica()
         {
             using var telefono = new Telefono(gps: "-33.44,-70.65", permiso: "denied");
             Assert.Contains("alert: Error | La aplicación no tiene permiso para usar tu ubicación.", telefono.Iniciar());
@@ -16,14 +16,14 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J3_UbicacionApagadaEnElTelefonoMuestraSuMensaje()
+        public void UbicacionApagadaEnElTelefonoMuestraSuMensaje()
         {
             using var telefono = new Telefono(gps: "off");
             Assert.Contains("alert: Error | Los servicios de ubicación están desactivados en el teléfono.", telefono.Iniciar());
         }
 
         [Fact]
-        public void J3_SinPosicionVaAlCentroDelPaisGuardado()
+        public void SinPosicionVaAlCentroDelPaisGuardado()
         {
             using var telefono = new Telefono();
             telefono.Iniciar();
@@ -33,7 +33,7 @@ namespace Antenas.Tests
         }
 
         [Fact]
-        public void J4_AlVolverSigueLaPosicionYAlDormirLaDeja()
+        public void AlVolverSigueLaPosicionYAlDormirLaDeja()
         {
             using var telefono = new Telefono(gps: "-33.44,-70.65");
             telefono.Iniciar();
