@@ -46,7 +46,7 @@ namespace AndroidHost
     public class Anfitrion : IDisposable
     {
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
-        private readonly HiloUI _ui = new HiloUI();
+        private readonly HiloUI _ui;
         private readonly List<AlertArguments> _alertas = new List<AlertArguments>();
         private App _app;
         private Page _mostrada;
@@ -60,6 +60,8 @@ namespace AndroidHost
             System.IO.Directory.CreateDirectory(carpeta);
             Telefono.Carpeta = carpeta;
             MonkeyCache.FileStore.Barrel.Carpeta = carpeta;
+            // Started after the folders are set, so the app's work on it and what that work starts keep them.
+            _ui = new HiloUI();
             Telefono.HiloPrincipal = _ui;
             Telefono.Permiso = PermissionStatus.Denied;
             Telefono.Respuesta = opciones.Permiso == "denied" ? PermissionStatus.Denied : PermissionStatus.Granted;

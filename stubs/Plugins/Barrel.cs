@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
+using System.Threading;
 
 namespace MonkeyCache
 {
@@ -21,8 +22,14 @@ namespace MonkeyCache.FileStore
 {
     public class Barrel : IBarrel
     {
-        /// <summary>The phone's data folder; set by the host.</summary>
-        internal static string Carpeta = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        private static readonly AsyncLocal<string> _carpeta = new AsyncLocal<string>();
+
+        /// <summary>The phone's data folder; set by the host, and kept by the work each phone starts.</summary>
+        internal static string Carpeta
+        {
+            get => _carpeta.Value ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            set => _carpeta.Value = value;
+        }
 
         /// <summary>
         /// The cached models have read-only properties and no public constructor, so their fields

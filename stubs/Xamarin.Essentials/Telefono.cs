@@ -8,8 +8,13 @@ namespace Xamarin.Essentials
 {
     internal static class Telefono
     {
-        /// <summary>The phone's data folder.</summary>
-        internal static string Carpeta = ".";
+        private static readonly AsyncLocal<string> _carpeta = new AsyncLocal<string>();
+
+        /// <summary>
+        /// The phone's data folder. It flows with the work the phone starts, so work still running
+        /// after another phone starts in the same process (the tests) keeps writing to its own.
+        /// </summary>
+        internal static string Carpeta { get => _carpeta.Value ?? "."; set => _carpeta.Value = value; }
 
         /// <summary>The position the phone gives; null while it has no fix.</summary>
         internal static Location Posicion;
